@@ -1,6 +1,23 @@
-using MiridorApp.Data;
 using MiridorApp.Services;
 namespace MiridorApp;
+
+public partial class App : Application
+{
+    /// <summary>
+    /// Read from the stored licence when the app starts; LicenseService.Activate sets it after a
+    /// key is accepted, and the recipes' trial check reads it.
+    /// </summary>
+    public bool Activated { get; set; }
+
+    public App()
+    {
+        InitializeComponent();
+        Activated = LicenseService.IsActivated();
+    }
+
+    protected override Window CreateWindow(IActivationState? activationState) => new(new AppShell());
+}
+
 
 public static class DeviceService
 {

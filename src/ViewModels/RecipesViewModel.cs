@@ -156,6 +156,22 @@ public partial class RecipesViewModel : BaseViewModel
     }
 
     [RelayCommand]
+    private async Task PickRecipeImageAsync()
+    {
+        var file = await FilePicker.PickAsync(new PickOptions
+        {
+            PickerTitle = "اختر صورة الوصفة",
+            FileTypes = FilePickerFileType.Images
+        });
+        // Null means the picker was cancelled, so the current image is kept.
+        if (file is null) return;
+        await using var stream = await file.OpenReadAsync();
+        using var ms = new MemoryStream();
+        await stream.CopyToAsync(ms);
+        RecipeImageBase64 = Convert.ToBase64String(ms.ToArray());
+    }
+
+    [RelayCommand]
     private void CancelForm()
     {
         ShowForm = false;

@@ -8,26 +8,101 @@ public partial class DashboardPage : ContentPage
     public DashboardPage() => InitializeComponent();
 
     /// <summary>
+    /// Throws if a key is missing from the application resources or its value is not T.
+    /// </summary>
+    private static T Resource<T>(string key) => (T)Application.Current!.Resources[key];
+
+    private static Frame Figure(string caption, string path, string style)
+    {
+        var value = new Label { FontSize = 18, HorizontalOptions = LayoutOptions.Center, Style = Resource<Style>(style) };
+        value.SetBinding(Label.TextProperty, path);
+        var label = new Label { HorizontalOptions = LayoutOptions.Center, Style = Resource<Style>("SubLabel"), Text = caption };
+        return new Frame
+        {
+            Padding = new Thickness(12),
+            Style = Resource<Style>("CardFrame"),
+            Content = new VerticalStackLayout { Spacing = 2, Children = { value, label } }
+        };
+    }
+
+    /// <summary>
+    /// The route goes to DashboardViewModel.NavigateToCommand as its parameter.
+    /// </summary>
+    private static Button NavigateButton(string text, string route)
+    {
+        var button = new Button { CommandParameter = route, Style = Resource<Style>("SecondaryButton"), Text = text };
+        button.SetBinding(Button.CommandProperty, "NavigateToCommand");
+        return button;
+    }
+
+    /// <summary>
+    /// Builds the whole page in code rather than XAML.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        Title = "لوحة التحكم";
+        BackgroundColor = Resource<Color>("Bg");
+
+        var figures = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Star)),
+            ColumnSpacing = 10,
+            RowSpacing = 10
+        };
+        figures.Add(Figure("الطلبات", "TotalOrders", "GoldValue"), 0, 0);
+        figures.Add(Figure("المبيعات", "TotalRevenue", "GoldValue"), 1, 0);
+        figures.Add(Figure("التكلفة", "TotalCost", "RoseValue"), 0, 1);
+        figures.Add(Figure("الربح", "TotalProfit", "GreenValue"), 1, 1);
+        figures.Add(Figure("المكونات", "IngredientCount", "GoldValue"), 0, 2);
+        figures.Add(Figure("الوصفات", "RecipeCount", "GoldValue"), 1, 2);
+
+        var newOrderButton = new Button { Style = Resource<Style>("PrimaryButton"), Text = "➕ طلب جديد" };
+        newOrderButton.Clicked += NewOrder_Clicked;
+
+        var recentOrders = new CollectionView { ItemTemplate = OrderTemplate };
+        recentOrders.SetBinding(ItemsView.ItemsSourceProperty, "RecentOrders");
+
+        Content = new ScrollView
+        {
+            Content = new VerticalStackLayout
+            {
+                Padding = new Thickness(16),
+                Spacing = 14,
+                Children =
+                {
+                    new Label { Margin = new Thickness(0, 8, 0, 0), Style = Resource<Style>("PageTitle"), Text = "🏠 لوحة التحكم" },
+                    figures,
+                    newOrderButton,
+                    new FlexLayout
+                    {
+                        Wrap = Microsoft.Maui.Layouts.FlexWrap.Wrap,
+                        Children =
+                        {
+                            NavigateButton("🥚 المكونات", "//IngredientsPage"),
+                            NavigateButton("📋 الوصفات", "//RecipesPage"),
+                            NavigateButton("📦 سجل الطلبات", "//OrdersPage"),
+                            NavigateButton("🏪 إعدادات المحل", "//SettingsPage")
+                        }
+                    },
+                    new Label { Style = Resource<Style>("SectionTitle"), Text = "🕒 آخر الطلبات" },
+                    recentOrders
+                }
+            }
+        };
+    }
+
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        (BindingContext as DashboardViewModel)?.LoadCommand.Execute(null);
+    }
+
+    /// <summary>
     /// The async void return type is needed to match the event handler signature.
     /// </summary>
     private async void NewOrder_Clicked(object? sender, EventArgs e)
     {
         var page = new NewOrderPage();
-        await Navigation.PushAsync(page);
-    }
-    private async void Adjust_Clicked(object? sender, EventArgs e)
-    {
-        var page = new StockAdjustPage();
-        await Navigation.PushAsync(page);
-    }
-    private async void Debts_Clicked(object? sender, EventArgs e)
-    {
-        var page = new DebtsPage();
-        await Navigation.PushAsync(page);
-    }
-    private async void Reports_Clicked(object? sender, EventArgs e)
-    {
-        var page = new ReportsPage();
         await Navigation.PushAsync(page);
     }
 

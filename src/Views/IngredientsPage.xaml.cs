@@ -6,8 +6,22 @@ namespace MiridorApp.Views
 
     public partial class IngredientsPage : global::Microsoft.Maui.Controls.ContentPage
     {
+        public IngredientsPage(MiridorApp.ViewModels.IngredientsViewModel viewModel)
+        {
+            InitializeComponent();
+            BindingContext = viewModel;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as MiridorApp.ViewModels.IngredientsViewModel)?.LoadCommand.Execute(null);
+        }
+
         private sealed partial class k
         {
+            private object[]? parentValues;
+
             internal object LoadDataTemplate()
             {
                 // The three auto rows hold the name, the info line and the separator. Column 1 is

@@ -9,9 +9,13 @@ namespace MiridorApp.Views;
 
 public partial class NewOrderPage : ContentPage
 {
+    /// <summary>
+    /// Used when the Dashboard pushes the page itself; the view model still comes from the app's
+    /// services.
+    /// </summary>
     public NewOrderPage()
+        : this(IPlatformApplication.Current!.Services.GetRequiredService<NewOrderViewModel>())
     {
-        InitializeComponent();
     }
 
     /// <summary>

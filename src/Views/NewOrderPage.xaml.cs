@@ -18,6 +18,12 @@ InitializeComponent();
 BindingContext = vm;
 }
 
+protected override void OnAppearing()
+{
+    base.OnAppearing();
+    (BindingContext as NewOrderViewModel)?.LoadCommand.Execute(null);
+}
+
 /// <summary>
 /// Throws if a key is missing from the application resources or its value is not T.
 /// </summary>
@@ -198,7 +204,7 @@ Children = { qtyStack, profitStack, addButton }
 var productsList = new CollectionView
 {
 Margin = new Thickness(0, 4, 0, 0),
-ItemTemplate = new DataTemplate(LoadProductTemplate)
+ItemTemplate = new DataTemplate(LoadDataTemplate)
 };
 productsList.SetBinding(ItemsView.ItemsSourceProperty, "Products");
 

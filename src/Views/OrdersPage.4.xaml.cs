@@ -5,16 +5,6 @@ namespace MiridorApp.Views
 {
     public partial class OrdersPage : ContentPage
     {
-        public OrdersPage(OrdersViewModel vm)
-        {
-            InitializeComponent();
-            BindingContext = vm;
-            TabsView.Setup(this);
-            // The template builds a fresh grid for every row, so no label instance is shared
-            // between rows.
-            ProductsList.ItemTemplate = new DataTemplate(() => LoadDataTemplate());
-        }
-
         private object LoadDataTemplate()
         {
             var grid = new Grid

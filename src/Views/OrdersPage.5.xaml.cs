@@ -5,12 +5,6 @@ namespace MiridorApp.Views;
 
 public partial class OrdersPage : ContentPage
 {
-    public OrdersPage(OrdersViewModel vm)
-    {
-        InitializeComponent();
-        BindingContext = vm;
-    }
-
     /// <summary>
     /// Builds one order-line row. Its bindings assume each row's BindingContext is an OrderProduct;
     /// the typed lambdas are checked against that type when compiling.

@@ -10,6 +10,12 @@ public partial class OrdersPage : ContentPage
         BindingContext = viewModel;
     }
 
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        (BindingContext as OrdersViewModel)?.LoadCommand.Execute(null);
+    }
+
     /// <summary>
     /// Returns null when there is no current application or the key is missing.
     /// </summary>
@@ -52,7 +58,7 @@ public partial class OrdersPage : ContentPage
 
         var ordersView = new CollectionView();
         ordersView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Orders"));
-        ordersView.ItemTemplate = new DataTemplate(CreateOrderTemplate);
+        ordersView.ItemTemplate = new DataTemplate(LoadOrderCardTemplate);
         listStack.Children.Add(ordersView);
 
         listStack.Children.Add(new BoxView { HeightRequest = 40, Color = Colors.Transparent });
@@ -66,7 +72,7 @@ public partial class OrdersPage : ContentPage
 
         var detailFrame = new Frame { Margin = new Thickness(12), Padding = new Thickness(0) };
         detailFrame.SetValue(VisualElement.BackgroundColorProperty, Res("Bg2"));
-        detailFrame.SetValue(Frame.BorderColorProperty, Res("Border"));
+        detailFrame.SetValue(Microsoft.Maui.Controls.Frame.BorderColorProperty, Res("Border"));
         detailFrame.CornerRadius = 16f;
         detailFrame.MaximumHeightRequest = 600;
         detailFrame.VerticalOptions = LayoutOptions.Center;
@@ -124,7 +130,7 @@ public partial class OrdersPage : ContentPage
 
         var productsView = new CollectionView();
         productsView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("SelectedOrder.Products"));
-        productsView.ItemTemplate = new DataTemplate(CreateProductTemplate);
+        productsView.ItemTemplate = new DataTemplate(LoadDataTemplate);
         bodyStack.Children.Add(productsView);
 
         var bottomDivider = new BoxView { HeightRequest = 1 };

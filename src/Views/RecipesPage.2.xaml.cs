@@ -11,6 +11,12 @@ public partial class RecipesPage : ContentPage
         BindingContext = vm;
     }
 
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        (BindingContext as RecipesViewModel)?.LoadCommand.Execute(null);
+    }
+
     /// <summary>
     /// Yields null instead of throwing when there is no current Application or the key is absent.
     /// </summary>
@@ -32,7 +38,7 @@ public partial class RecipesPage : ContentPage
         // SetValue accepts the untyped resource lookup, which typed property setters would need
         // cast.
         frame.SetValue(VisualElement.BackgroundColorProperty, FindResource("Bg3"));
-        frame.SetValue(Frame.BorderColorProperty, FindResource("Border"));
+        frame.SetValue(Microsoft.Maui.Controls.Frame.BorderColorProperty, FindResource("Border"));
 
         var grid = new Grid
         {

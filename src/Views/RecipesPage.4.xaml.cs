@@ -4,11 +4,6 @@ namespace MiridorApp.Views
 {
     public partial class RecipesPage : ContentPage
     {
-        public RecipesPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Page resources win over application resources, so a key defined on this page shadows the
         /// app-wide one. A key missing from both throws, so a misspelled style or converter name

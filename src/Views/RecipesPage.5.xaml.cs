@@ -6,24 +6,14 @@ using MiridorApp.ViewModels;
 using System;
 using System.Globalization;
 using System.IO;
+using MenuItem = Microsoft.Maui.Controls.MenuItem;
 
 namespace MiridorApp.Views;
 
 public partial class RecipesPage : ContentPage
 {
-    public RecipesPage(Recipe recipe)
-        : this(recipe, DependencyService.Get<IDatabaseService>())
-    {
-    }
-
-    public RecipesPage(Recipe recipe, IDatabaseService database)
-    {
-        InitializeComponent();
-        BindingContext = new RecipesViewModel(database, recipe);
-    }
-
     // Item layout of the recipe list.
-    private static DataTemplate CreateRecipeItemTemplate()
+    private static DataTemplate CreateRecipeListItemTemplate()
     {
         // This factory runs once per displayed item, so every row gets its own controls.
         return new DataTemplate(() =>

@@ -218,7 +218,7 @@ public partial class RecipesPage : ContentPage
         // Items of the recipe
         var recipeItemsView = new CollectionView
         {
-            ItemTemplate = new DataTemplate(LoadRecipeItemTemplate)
+            ItemTemplate = CreateRecipeItemTemplate()
         };
         recipeItemsView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("RecipeItems"));
 
@@ -349,7 +349,7 @@ public partial class RecipesPage : ContentPage
                 Span = 2,
                 VerticalItemSpacing = 10
             },
-            ItemTemplate = new DataTemplate(LoadRecipeCardTemplate)
+            ItemTemplate = CreateRecipeCardTemplate()
         };
         recipesView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Recipes"));
 
