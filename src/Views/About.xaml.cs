@@ -72,8 +72,8 @@ public partial class About : ContentPage
         bool accepted = LicenseService.Activate(_keyEntry.Text ?? string.Empty);
         ShowStatus();
         if (accepted)
-            await DisplayAlert("✓", "تم تفعيل التطبيق بنجاح", "حسناً");
+            await Shell.Current.DisplayAlert("✓", "تم تفعيل التطبيق بنجاح", "حسناً");
         else
-            await DisplayAlert("خطأ", "مفتاح التفعيل غير صحيح", "حسناً");
+            await Shell.Current.DisplayAlert("خطأ", "مفتاح التفعيل غير صحيح", "حسناً");
     }
 }
