@@ -1,5 +1,7 @@
 // Stand-in for the phone platform's Essentials: preferences kept in a file of the data folder,
 // the file system of the data folder and the output folder, and a file picker that asks for a path.
+using HarmonyLib;
+using Microsoft.Maui.Devices;
 using Microsoft.Maui.Storage;
 using System.Globalization;
 using System.Reflection;
@@ -61,6 +63,26 @@ public sealed class PathFilePicker(Host host) : IFilePicker
     }
 
     public Task<IEnumerable<FileResult>?> PickMultipleAsync(PickOptions? options = null) => throw new NotSupportedException();
+
+    /// <summary>
+    /// FilePickerFileType's static fields (Images, Png...) come from private Platform*FileType
+    /// methods that each platform's build supplies and MAUI's net10.0 build throws in; this gives
+    /// them file types with no extensions, before anything reads the fields.
+    /// </summary>
+    public static void InstallFileTypes()
+    {
+        var harmony = new Harmony("MauiHost.FileTypes");
+        var noTypes = new HarmonyMethod(typeof(PathFilePicker).GetMethod(nameof(NoFileTypes), BindingFlags.Static | BindingFlags.NonPublic));
+        foreach (var method in typeof(FilePickerFileType).GetMethods(BindingFlags.Static | BindingFlags.NonPublic)
+                     .Where(method => method.Name.StartsWith("Platform") && method.Name.EndsWith("FileType")))
+            harmony.Patch(method, prefix: noTypes);
+    }
+
+    private static bool NoFileTypes(ref FilePickerFileType __result)
+    {
+        __result = new FilePickerFileType(new Dictionary<DevicePlatform, IEnumerable<string>>());
+        return false;
+    }
 
     public static Task<Stream> ReadFile(string path) => Task.FromResult<Stream>(new MemoryStream(File.ReadAllBytes(path)));
 

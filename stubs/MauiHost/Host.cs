@@ -15,6 +15,7 @@ public sealed class Host : IPlatformApplication, IDisposable
     private readonly TextWriter _output;
     private readonly MainLoop _loop = new();
     private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _rows = new();
+    private static int s_fileTypesInstalled;
     private MauiApp? _mauiApp;
     private Page? _shown;
 
@@ -29,6 +30,8 @@ public sealed class Host : IPlatformApplication, IDisposable
         Install(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(dataFolder, "preferences.json")));
         Install(typeof(FileSystem), "SetCurrent", new DataFileSystem(dataFolder));
         Install(typeof(FilePicker), "SetDefault", new PathFilePicker(this));
+        if (Interlocked.Exchange(ref s_fileTypesInstalled, 1) == 0)
+            PathFilePicker.InstallFileTypes();
     }
 
     public IServiceProvider Services => _mauiApp!.Services;
