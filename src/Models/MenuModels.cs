@@ -11,6 +11,8 @@ namespace MiridorApp.Models
     /// </summary>
     public class Category
     {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
         public string Name { get; set; } = "";
         public string Emoji { get; set; } = "";
         public string Description { get; set; } = "";
@@ -24,6 +26,8 @@ namespace MiridorApp.Models
 
     public class MenuItem
     {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
         public string Name { get; set; } = "";
         public string Description { get; set; } = "";
         public double Price { get; set; }

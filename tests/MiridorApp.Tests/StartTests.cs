@@ -1,0 +1,27 @@
+using System.Text.Json;
+
+namespace MiridorApp.Tests;
+
+public class StartTests
+{
+    [Fact]
+    public void FirstStartShowsTheDashboardAndEachFlyoutRouteOpensItsPage()
+    {
+        using var app = new Session();
+        var seeded = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ingredients.json")))
+            .RootElement.GetArrayLength();
+
+        Assert.StartsWith("== لوحة التحكم ==", app.Started);
+        Assert.Contains("0\nالطلبات", app.Started);
+        Assert.Contains($"{seeded}\nالمكونات", app.Started);
+
+        var titles = new Dictionary<string, string>
+        {
+            ["IngredientsPage"] = "المكونات", ["RecipesPage"] = "الوصفات", ["NewOrderPage"] = "طلب جديد",
+            ["OrdersPage"] = "سجل الطلبات", ["SettingsPage"] = "إعدادات المحل", ["About"] = "حول",
+            ["DashboardPage"] = "لوحة التحكم"
+        };
+        foreach (var (route, title) in titles)
+            Assert.StartsWith($"== {title} ==", app.Do($"go {route}"));
+    }
+}
