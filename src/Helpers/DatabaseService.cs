@@ -11,18 +11,34 @@ namespace MiridorApp.Helpers
     public class DatabaseService
     {
         private SQLiteAsyncConnection? _db;
+        private readonly SemaphoreSlim _opening = new(1, 1);
 
         private async Task<SQLiteAsyncConnection> GetDbAsync()
         {
-            // The connection is opened once and reused for the lifetime of this instance.
-            if (_db != null) return _db;
-            var dbPath = Path.Combine(FileSystem.AppDataDirectory, "miridor.db");
-            // Assigned before seeding because SeedDataAsync reads _db directly.
-            _db = new SQLiteAsyncConnection(dbPath);
-            await _db.CreateTableAsync<Category>();
-            await _db.CreateTableAsync<MenuItem>();
-            await SeedDataAsync();
-            return _db;
+            // Calls that start together wait here until the first has created and seeded the tables.
+            await _opening.WaitAsync();
+            try
+            {
+                // The connection is opened once and reused for the lifetime of this instance.
+                if (_db != null) return _db;
+                var dbPath = Path.Combine(FileSystem.AppDataDirectory, "miridor.db");
+                // Assigned before seeding because SeedDataAsync reads _db directly.
+                _db = new SQLiteAsyncConnection(dbPath);
+                await _db.CreateTableAsync<Category>();
+                await _db.CreateTableAsync<MenuItem>();
+                await SeedDataAsync();
+                return _db;
+            }
+            catch
+            {
+                // A failed open is tried again by the next call.
+                _db = null;
+                throw;
+            }
+            finally
+            {
+                _opening.Release();
+            }
         }
 
         private async Task SeedDataAsync()

@@ -11,6 +11,7 @@ namespace MiridorApp.Services;
 public class DatabaseService
 {
     private SQLiteAsyncConnection? _db;
+    private Task? _init;
     private readonly string _dbPath;
 
     public DatabaseService()
@@ -51,8 +52,14 @@ public class DatabaseService
 
     private async Task EnsureInitAsync()
     {
-        if (_db == null)
-            await InitAsync();
+        // Calls that start together await the same initialization; after a failed one the next
+        // call starts it again.
+        if (_init == null || _init.IsFaulted)
+        {
+            _db = null;
+            _init = InitAsync();
+        }
+        await _init;
     }
 
     public async Task<List<Ingredient>> GetIngredientsAsync()

@@ -10,7 +10,7 @@ namespace MiridorApp.Tests;
 /// </summary>
 public class MenuTests
 {
-    private static Host Files(out string folder)
+    internal static Host Files(out string folder)
     {
         folder = Path.Combine(Path.GetTempPath(), "miridor-tests", Guid.NewGuid().ToString("N"));
         var host = new Host(folder, TextReader.Null, TextWriter.Null);
@@ -25,15 +25,17 @@ public class MenuTests
         using var host = Files(out _);
         var db = new DatabaseService();
 
-        var counts = (await db.GetCategoriesAsync()).ToDictionary(c => c.Name, c => c.ItemsCount);
+        // The search starts while the first call still creates and seeds the tables.
+        var categories = db.GetCategoriesAsync();
+        // قهوة is in the name, the description and the section of one item.
+        Assert.Equal(["قهوة تركي"], (await db.SearchItemsAsync("قهوة")).Select(i => i.Name));
+        var counts = (await categories).ToDictionary(c => c.Name, c => c.ItemsCount);
         Assert.Equal(new Dictionary<string, int>
         {
             ["حلويات شرقية"] = 2, ["قوالب وتفاصين"] = 0, ["بسكويت وسوداني"] = 0,
             ["سكب وزلابيا"] = 1, ["قهوة وشاي"] = 1, ["مافنز"] = 0
         }, counts);
         Assert.Equal(["هريسة بالجوز", "بقلاوة بالفستق"], (await db.GetItemsByCategoryAsync("حلويات شرقية")).Select(i => i.Name));
-        // قهوة is in the name, the description and the section of one item.
-        Assert.Equal(["قهوة تركي"], (await db.SearchItemsAsync("قهوة")).Select(i => i.Name));
         Assert.Equal(["سكب مشكلة"], (await db.SearchItemsAsync("زلابيا")).Select(i => i.Name));
     }
 

@@ -24,4 +24,17 @@ public class StartTests
         foreach (var (route, title) in titles)
             Assert.StartsWith($"== {title} ==", app.Do($"go {route}"));
     }
+
+    [Fact]
+    public async Task CallsThatStartTogetherOnAFreshFolderBothFindTheSeededDatabase()
+    {
+        using var host = MenuTests.Files(out _);
+        var db = new Services.DatabaseService();
+
+        var ingredients = db.GetIngredientsAsync();
+        var settings = db.GetSettingsAsync();
+        Assert.Equal("حلوياتي", (await settings).ShopName);
+        Assert.Equal(JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ingredients.json")))
+            .RootElement.GetArrayLength(), (await ingredients).Count);
+    }
 }
