@@ -4,16 +4,20 @@ namespace MiridorApp.Tests;
 
 public class StartTests
 {
+    /// <summary>
+    /// How many ingredients the app's seed file holds.
+    /// </summary>
+    private static int Seeded => JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ingredients.json")))
+        .RootElement.GetArrayLength();
+
     [Fact]
     public void FirstStartShowsTheDashboardAndEachFlyoutRouteOpensItsPage()
     {
         using var app = new Session();
-        var seeded = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ingredients.json")))
-            .RootElement.GetArrayLength();
 
         Assert.StartsWith("== لوحة التحكم ==", app.Started);
         Assert.Contains("0\nالطلبات", app.Started);
-        Assert.Contains($"{seeded}\nالمكونات", app.Started);
+        Assert.Contains($"{Seeded}\nالمكونات", app.Started);
 
         var titles = new Dictionary<string, string>
         {
@@ -34,7 +38,6 @@ public class StartTests
         var ingredients = db.GetIngredientsAsync();
         var settings = db.GetSettingsAsync();
         Assert.Equal("حلوياتي", (await settings).ShopName);
-        Assert.Equal(JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ingredients.json")))
-            .RootElement.GetArrayLength(), (await ingredients).Count);
+        Assert.Equal(Seeded, (await ingredients).Count);
     }
 }
