@@ -18,7 +18,7 @@ namespace MiridorApp.Views
             (BindingContext as MiridorApp.ViewModels.IngredientsViewModel)?.LoadCommand.Execute(null);
         }
 
-        private sealed partial class k
+        private sealed partial class IngredientRowTemplate
         {
             private object[]? parentValues;
 

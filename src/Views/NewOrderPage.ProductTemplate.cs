@@ -8,7 +8,7 @@ public partial class NewOrderPage : ContentPage
     /// Builds one row of the order's product list; each bound property is read from the
     /// OrderProduct row itself.
     /// </summary>
-    private View LoadDataTemplate()
+    private View LoadProductTemplate()
     {
         var grid = new Grid
         {

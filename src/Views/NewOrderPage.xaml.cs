@@ -204,7 +204,7 @@ Children = { qtyStack, profitStack, addButton }
 var productsList = new CollectionView
 {
 Margin = new Thickness(0, 4, 0, 0),
-ItemTemplate = new DataTemplate(LoadDataTemplate)
+ItemTemplate = new DataTemplate(LoadProductTemplate)
 };
 productsList.SetBinding(ItemsView.ItemsSourceProperty, "Products");
 

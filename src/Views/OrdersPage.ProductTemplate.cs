@@ -5,7 +5,7 @@ namespace MiridorApp.Views
 {
     public partial class OrdersPage : ContentPage
     {
-        private object LoadDataTemplate()
+        private object LoadProductTemplate()
         {
             var grid = new Grid
             {

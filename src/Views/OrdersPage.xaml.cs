@@ -130,7 +130,7 @@ public partial class OrdersPage : ContentPage
 
         var productsView = new CollectionView();
         productsView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("SelectedOrder.Products"));
-        productsView.ItemTemplate = new DataTemplate(LoadDataTemplate);
+        productsView.ItemTemplate = new DataTemplate(LoadProductTemplate);
         bodyStack.Children.Add(productsView);
 
         var bottomDivider = new BoxView { HeightRequest = 1 };
