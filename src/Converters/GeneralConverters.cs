@@ -10,30 +10,14 @@ public class InverseBoolConverter : IValueConverter
     {
         // Only an actual false yields true; null or any non-bool input returns false, so this is
         // not a plain negation of a missing value.
-        switch (value is bool flag && !flag)
-        {
-            default:
-                return false;
-            case true:
-                break;
-        }
-
-        return true;
+        return value is bool flag && !flag;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // Same rule in reverse: only false becomes true, so null or non-bool values flow back as
         // false.
-        switch (value is bool flag && !flag)
-        {
-            default:
-                return false;
-            case true:
-                break;
-        }
-
-        return true;
+        return value is bool flag && !flag;
     }
 }
 
@@ -59,28 +43,14 @@ public class BoolToStringConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-
         // Parameter is "trueLabel|falseLabel"; "Open|Closed" shows Open for true. Extra segments
         // are ignored.
         var strings = parameter?.ToString()?.Split('|') ?? Array.Empty<string>();
-        switch (strings.Length >= 2)
-        {
-            default:
-                return string.Empty;
-            case true:
-                break;
-        }
+        if (strings.Length < 2)
+            return string.Empty;
 
         // Null or non-bool values get the second label, the same as false.
-        switch (value is bool b && b)
-        {
-            default:
-                return strings[1];
-            case true:
-                break;
-        }
-
-        return strings[0];
+        return value is bool b && b ? strings[0] : strings[1];
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
