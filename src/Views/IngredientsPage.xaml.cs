@@ -3,10 +3,11 @@ namespace MiridorApp.Views
     using MiridorApp.Models;
     using Microsoft.Maui;
     using Microsoft.Maui.Controls;
+    using MiridorApp.ViewModels;
 
-    public partial class IngredientsPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class IngredientsPage : ContentPage
     {
-        public IngredientsPage(MiridorApp.ViewModels.IngredientsViewModel viewModel)
+        public IngredientsPage(IngredientsViewModel viewModel)
         {
             InitializeComponent();
             BindingContext = viewModel;
@@ -15,7 +16,7 @@ namespace MiridorApp.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            (BindingContext as MiridorApp.ViewModels.IngredientsViewModel)?.LoadCommand.Execute(null);
+            (BindingContext as IngredientsViewModel)?.LoadCommand.Execute(null);
         }
 
         private sealed partial class IngredientRowTemplate
