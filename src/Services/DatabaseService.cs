@@ -42,8 +42,8 @@ public class DatabaseService
 
         // Seeding runs only when the ingredients table is empty, so deleting every ingredient
         // brings the starter list back on the next initialization.
-        var ingredients = await _db.Table<Ingredient>().CountAsync();
-        if (ingredients == 0)
+        var ingredientCount = await _db.Table<Ingredient>().CountAsync();
+        if (ingredientCount == 0)
         {
             var seedIngredients = await GetSeedIngredientsAsync();
             await _db.InsertAllAsync(seedIngredients);
